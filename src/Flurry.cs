@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+
+public static class Flurry
+{
+	private const string FlurryKeyAndroid = "YOUR_FLURRY_API_KEY";
+
+	private static bool _isInitialized;
+
+	public static void StartSession()
+	{
+		if (_isInitialized)
+			return;
+
+#if UNITY_ANDROID
+		FlurryAgent.Instance.onStartSession(FlurryKeyAndroid);
+#else
+        return;
+#endif
+		_isInitialized = true;
+	}
+
+	public static void LogEventWithParameters(string eventName, Dictionary<string, string> parameters)
+	{
+		if (!_isInitialized)
+			return;
+
+		FlurryAgent.Instance.logEvent(eventName,parameters);
+	}
+
+	public static void LogEvent(string eventName)
+	{
+		if (!_isInitialized)
+			return;
+		FlurryAgent.Instance.logEvent(eventName);
+	}
+
+	public static void EndSession()
+	{
+		if (!_isInitialized)
+			return;
+		FlurryAgent.Instance.onEndSession();
+	}
+}

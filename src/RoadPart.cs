@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+using MagneticTiles;
+using Object = System.Object;
+
+/// <summary>
+/// Marker type that lets Road fetch its model from the cache.
+/// </summary>
+public class RoadPart : PartBase {
+    
+}
