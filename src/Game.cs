@@ -131,6 +131,7 @@ public class Game : MonoBehaviour
 
     private void NewGame()
     {
+        Audio.Instance.IsPaused = false;
         Time.timeScale = 1.0f;
         // Physics steps are kept at 0.02 of scaled time, so at a time scale of 1.0 there are 50
         // fixed updates per second.
@@ -162,7 +163,7 @@ public class Game : MonoBehaviour
             case GameMode.Slice:
                 // The sword can be drawn only when no action is running. Otherwise it waits for
                 // FintFinished, and that handler unsubscribes itself so the sword is drawn once.
-                if (_player.ActionType == ActionType.None)
+                if (_player.ActionType == PlayerActionType.Run)
                 {
                     _player.TakeSword();
                     PlayerCameraTracker.Instance.CurrentCameraViewType = PlayerCameraTracker.CameraViewType.Attack;
@@ -675,6 +676,7 @@ public class Game : MonoBehaviour
     //OnMainMenu
     private static void LoadMainMenu()
     {
+        Audio.Instance.IsPaused = false;
         Audio.Instance.StopSounds();
         Storage.SaveMaxDistance();
         LoadingScene.Load(Director.Scene.Menu);
@@ -850,7 +852,7 @@ public class Game : MonoBehaviour
         {
             //Second stumble
             _player.SecondStumble(isGargoyleHit);
-            HoundController.Instance.Manage(isGargoyleHit ? HoundState.Cover : HoundState.Stop);
+            HoundController.Instance.Manage(isGargoyleHit ? HoundState.Catch : HoundState.Stop);
             PlayerCameraTracker.Instance.CurrentCameraViewType = PlayerCameraTracker.CameraViewType.ThirdPersonUp;
             PlayerCatched();
         }
@@ -877,9 +879,9 @@ public class Game : MonoBehaviour
     private void Update()
     {
         if (!Input.GetKey(KeyCode.Escape)) return;
-        // Escape is acted on at most once per second of fixed time.
-        if (Time.fixedTime - _lastTimeEscapePressed < 1) return;
-        _lastTimeEscapePressed = Time.fixedTime;
+        // Escape is acted on at most once per second of real time.
+        if (Time.realtimeSinceStartup - _lastTimeEscapePressed < 1) return;
+        _lastTimeEscapePressed = Time.realtimeSinceStartup;
         if(Director.CurrentScene != Director.Scene.Level) return;
         
         Debug.Log("Time.timeScale: " + Time.timeScale + " Is Pause On: " + (Math.Abs(Time.timeScale - 1.0f) < 0.001f));

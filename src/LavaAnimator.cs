@@ -47,13 +47,14 @@ public class LavaAnimator : MonoBehaviour {
 
 	public void SetLava(RoadBuilder.WorldTypes world, bool instant = false)
 	{
+		StartCoroutine(SetLavaCoroutineName, new Params { World = world, Instant = instant });
 	}
 
 	IEnumerator SetLavaCoroutine(Params parms)
 	{
 		Tweener t;
 
-		if (parms.World == RoadBuilder.WorldTypes.Lava)
+		if (parms.World == RoadBuilder.WorldTypes.StoneFire)
 		{
 			if (!parms.Instant)
 			{

@@ -82,8 +82,9 @@ public class  LevelUI : MonoBehaviour
     public void ShowRanTable(int distance)
     {
         // The banner is destroyed and rebuilt rather than having its text changed. It is taken out
-        // of _elementsUI first so Show and Hide never touch a destroyed sprite, then added back
-        // once rebuilt.
+        // of _elementsUI first so Show and Hide never touch a destroyed sprite, then put back at
+        // its index once rebuilt.
+        int tableIndex = _elementsUI.IndexOf(_tableDistance);
         _elementsUI.Remove(_tableDistance);
         _tableDistance.destroy();
 
@@ -96,7 +97,7 @@ public class  LevelUI : MonoBehaviour
         _tableDistance.Text.positionCenter();
         _tableDistance.zIndex = 1;
 
-        _elementsUI.Add(_tableDistance);
+        _elementsUI.Insert(tableIndex, _tableDistance);
         _tableDistance.positionFromTo(0.5f, _tableDistancePositionHidden, _tableDistancePosition, Linear.easeIn);
 
         // The banner stays on screen for 1.5 seconds, including the 0.5 second slide-in, and then

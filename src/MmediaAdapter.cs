@@ -70,6 +70,17 @@ public class MmediaAdapter : AbstractAdsProvider
 		_isRefreshing = false;
 		base.HideBannerAds(destroy);
 	}
+
+	public override void ShowBannerAd(AdBannerType type, AdPivot adPivot, int horizontalOffset, int verticalOffset, int refreshFrequency)
+	{
+		base.ShowBannerAd(type, adPivot, horizontalOffset, verticalOffset, refreshFrequency);
+		_prevType = type;
+		_prevAdPivot = adPivot;
+		_prevHorizontalOffset = horizontalOffset;
+		_prevVerticalOffset = verticalOffset;
+		_refreshFrequency = refreshFrequency;
+		MmediaAd.Instance().LoadBannerAd(type, adPivot, horizontalOffset, verticalOffset, true);
+	}
 	
 	public override void RefreshBannerAds()
 	{

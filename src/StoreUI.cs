@@ -75,7 +75,7 @@ public class StoreUI : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.Escape))
         {
-            if (Director.CurrentScene == Director.Scene.Options)
+            if (Director.CurrentScene == Director.Scene.Store)
             {
                 BackClicked(null);
             }

@@ -1,0 +1,6 @@
+public enum AdsTypes
+{
+	Banner,
+	Full,
+	Rewarded
+}

@@ -1,0 +1,5 @@
+public enum Parent
+{
+	None,
+	Hotbar
+}

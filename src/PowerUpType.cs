@@ -1,0 +1,7 @@
+public enum PowerUpType
+{
+	None,
+	Magnet,
+	Boost,
+	Invisibility
+}

@@ -1,0 +1,9 @@
+public enum PurchaseIcon
+{
+	None,
+	Gold,
+	Boost,
+	Magnet,
+	Invisibility,
+	Resurrection
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// The "Loading" scene: a camera and the Loading object, whose Start checks the version, starts the analytics session and
+/// loads the menu (or, after LoadingScene.Load, the scene asked for).
+/// </summary>
+public static class LoadingView
+{
+	public static void Build()
+	{
+		SceneKit.AddCamera();
+		SceneKit.Add<Loading>("Loading");
+	}
+}
