@@ -124,9 +124,9 @@ public static class LevelView
 		wings.AddComponent<MeshRenderer>().material = new Material("Wings");
 		player.Wings = wings;
 
-		// The sword's reach: starts ahead of the attack camera (rays from inside a box miss it), 12 deep, over all bands.
+		// The sword's reach: starts ahead of the attack camera (rays from inside a box miss it), 24 deep, over all bands.
 		var weapon = SceneKit.Add<Weapon>("WeaponCollider", runner.transform);
-		Trigger(weapon.gameObject, new Vector3(0f, 2f, 7.5f), new Vector3(10f, 6f, 12f));
+		Trigger(weapon.gameObject, new Vector3(0f, 2f, 13.5f), new Vector3(10f, 6f, 24f));
 		return player;
 	}
 
@@ -217,7 +217,6 @@ public static class LevelView
 		Transform spine1 = Bone("Bip001 Spine1", bone, 0.2f);
 		var sword = SceneKit.Object("Sword", spine1);
 		sword.AddComponent<MeshRenderer>().material = new Material("Sword");
-		sword.transform.localPosition = new Vector3(-0.1187285f, -0.1728486f, 0.002214694f);
 		bone = spine1;
 		foreach (string name in new[] { "Bip001 Spine2", "Bip001 Neck", "Bip001 R Clavicle", "Bip001 R UpperArm", "Bip001 R Forearm", "Bip001 R Hand" })
 			bone = Bone(name, bone, 0.15f);
