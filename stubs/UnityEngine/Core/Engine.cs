@@ -299,9 +299,6 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject root in all.Where(g => g.transform.parent == null && !g.isPrefab).ToArray())
-				DestroyNow(root);
-			destroyQueue.Clear();
 			pendingLevel = null;
 			Time.Reset();
 		}

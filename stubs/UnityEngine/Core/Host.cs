@@ -40,7 +40,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Clears the running scene and loads the named one, as the player does at start.</summary>
+		/// <summary>Loads the named scene at full speed, as the player does at start (objects kept across loads stay).</summary>
 		public static void Start(string scene)
 		{
 			quitRequested = false;

@@ -29,10 +29,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = fixedTime = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
-			_delta = 0f;
 		}
 	}
 
