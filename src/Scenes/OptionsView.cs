@@ -11,7 +11,9 @@ public static class OptionsView
 		SceneKit.AddAudio();
 
 		var root = SceneKit.Object("UI Root").transform;
-		SceneKit.AddCamera("Camera").transform.parent = root;
+		var camera = SceneKit.AddCamera("Camera").transform;
+		camera.parent = root;
+		camera.localPosition = new Vector3(0f, 0f, -70f);
 
 		var options = SceneKit.Add<Options>("Options", root).transform;
 		SceneKit.Label("Title", options, "Options").transform.localPosition = new Vector3(0f, 40f, 0f);

@@ -21,7 +21,7 @@ public static class StoreView
 		var storeUI = root.gameObject.AddComponent<StoreUI>();
 		var camera = SceneKit.AddCamera("Camera");
 		camera.transform.parent = root;
-		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		camera.transform.localPosition = new Vector3(0f, 0f, -70f);
 		storeUI.Camera = camera;
 
 		// One icon prefab per kind of purchase; each page shows a copy of its kind's icon.

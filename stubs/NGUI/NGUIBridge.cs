@@ -30,14 +30,30 @@ internal static class NGUIBridge
 			|| go.GetComponent<Collider>() != null && (go.GetComponent<UISprite>() != null || go.GetComponent<UILabel>() != null);
 	}
 
-	/// <summary>"label PATH: text" for enabled labels and "button PATH" (with [x] or [ ] for a checkbox) for clickable objects.</summary>
+	/// <summary>On screen: its sprite and label (those it has) are enabled and its position falls on the screen of the camera
+	/// that renders it, the camera under the same root (none: on screen).</summary>
+	static bool Shown(GameObject go)
+	{
+		UISprite sprite = go.GetComponent<UISprite>();
+		UILabel label = go.GetComponent<UILabel>();
+		if (sprite != null && !sprite.enabled || label != null && !label.enabled)
+			return false;
+		Camera camera = go.transform.root.GetComponentInChildren<Camera>();
+		if (camera == null)
+			return true;
+		Vector3 p = camera.WorldToScreenPoint(go.transform.position);
+		return p.z > 0f && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+	}
+
+	/// <summary>For the objects on screen: "label PATH: text" for labels and "button PATH" (with [x] or [ ] for a checkbox)
+	/// for clickable objects.</summary>
 	public static IEnumerable<string> Look()
 	{
 		var lines = new List<string>();
-		foreach (GameObject go in Active())
+		foreach (GameObject go in Active().Where(Shown))
 		{
 			UILabel label = go.GetComponent<UILabel>();
-			if (label != null && label.enabled)
+			if (label != null)
 				lines.Add("label " + PathOf(go) + ": " + (label.text ?? "").Replace("\n", "\\n"));
 			if (Clickable(go))
 			{
@@ -48,11 +64,11 @@ internal static class NGUIBridge
 		return lines;
 	}
 
-	/// <summary>Sends OnClick to the first active clickable object whose path or name is name.</summary>
+	/// <summary>Sends OnClick to the first clickable object on screen whose path or name is name.</summary>
 	public static bool Tap(string name)
 	{
 		name = name.TrimStart('/');
-		GameObject target = Active().Where(Clickable).FirstOrDefault(g => PathOf(g) == name || g.name == name);
+		GameObject target = Active().Where(g => Clickable(g) && Shown(g)).FirstOrDefault(g => PathOf(g) == name || g.name == name);
 		if (target == null)
 			return false;
 		try
