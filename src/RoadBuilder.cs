@@ -159,6 +159,7 @@ public class RoadBuilder : MonoBehaviour
     public static void Init()
     {
         _instance._goldFreeBlocksCount = StartRoadBlockCount;
+        _instance._goldSequenceCounter = 0;
         _instance._simpleRoadBlocksCount = StartRoadBlockCount;
         _instance._gameMode = GameMode.Barriers;
         _totalCount = 0;
@@ -312,8 +313,8 @@ public class RoadBuilder : MonoBehaviour
         ChangeGameMode(GameMode.Barriers);
 
         var gold1 = Road.BuildRoad(_instance.Common, Resources);
-        // The first block is built while the counter is still whatever was left before, so it may
-        // get no gold. The sequence state is then forced to start at band -2 on that block.
+        // Init has cleared the counter, so this block gets no gold. The sequence state is then forced
+        // to start at band -2 on that block.
         _instance.BuildGoldSequence(gold1);
         _instance.Append(gold1);
 
@@ -328,8 +329,8 @@ public class RoadBuilder : MonoBehaviour
         for (int i = 0; i < 9; ++i)
         {
             var gold2 = Road.BuildRoad(_instance.Common, Resources);
-            _instance.BuildGoldSequence(gold2);
             _instance.Append(gold2);
+            _instance.BuildGoldSequence(gold2);
 
             if (i == 2)
             {
