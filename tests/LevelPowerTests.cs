@@ -12,13 +12,10 @@ using static LevelTestKit;
 /// puts them (the scene's own prefabs, parented to a block, Init), so a test needs no luck and no long run to meet them;
 /// the sword mode is started with RoadBuilder.ChangeGameMode, as Game does at its mode marker.
 /// </summary>
-public class LevelPowerTests : IDisposable
+public class LevelPowerTests
 {
-	float _t0;
-	public void Dispose() { System.IO.File.AppendAllText("/tmp/lp/sim.txt", "SIM " + (Time.time - _t0) + " " + Environment.GetEnvironmentVariable("SEEDOFF") + "\n"); }
 	public LevelPowerTests()
 	{
-		_t0 = Time.time;
 		Storage.Reset();
 		Store.Gold = 0;
 	}

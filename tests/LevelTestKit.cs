@@ -24,7 +24,7 @@ public static class LevelTestKit
 		Storage.Tutorial = false;
 		AudioListener.pause = false;
 		Director.CurrentScene = Director.Scene.Level;
-		UnityEngine.Random.seed = seed + int.Parse(Environment.GetEnvironmentVariable("SEEDOFF") ?? "0");
+		UnityEngine.Random.seed = seed;
 		StringWriter output = TestGame.Start("Level", 0.05f);
 		if (passIntro)
 			PassIntro();

@@ -7,15 +7,12 @@ using Xunit;
 using static LevelTestKit;
 
 /// <summary>The run (jobs 3, 4, 5, 6, 10, 12, 17): played through the "Level" scene with the host's input.</summary>
-public class LevelTests : IDisposable
+public class LevelTests
 {
-	float _t0;
 	public LevelTests()
 	{
 		Storage.Reset();
-		_t0 = Time.time;
 	}
-	public void Dispose() { Console.Error.WriteLine("SIM " + (Time.time - _t0)); }
 
 	static Material Lava
 	{
@@ -38,7 +35,7 @@ public class LevelTests : IDisposable
 		PassIntro();
 		Assert.True(HUD.Enabled);
 		Assert.Contains("button PauseButton", TestGame.Look());
-		float distance = Runner.RunningDistance;
+		float distance = Runner.RunningDistance, speed = Runner.VelocityVector.z;
 		Assert.True(distance > 0f);
 		Assert.Equal(RoadBuilder.WorldTypes.IronIce, RoadBuilder.Blocks.Last.Value.World.Type);
 
@@ -49,6 +46,7 @@ public class LevelTests : IDisposable
 		Pilot(() => Runner.RunningDistance >= 250f, 30f, "250 m");
 		Assert.Equal(length, RoadBuilder.Blocks.Count);
 		Assert.True(Runner.CurrentBlock.Prev.PrevSkip(4) == null, "no more than 5 blocks behind");
+		Assert.True(Runner.VelocityVector.z > speed, "the speed grows");
 		Pilot(() => TestGame.Look().Contains("\"250 m\""), 1f, "the checkpoint banner");
 
 		// The world goes back to StoneFire after 20 blocks at a random block; the track then reuses StoneFire blocks
@@ -89,7 +87,11 @@ public class LevelTests : IDisposable
 			SwipePast(hazard);
 			Assert.Equal(hazard is Pit ? PlayerActionType.Jump : PlayerActionType.Crouch, Runner.ActionType);
 			float top = 0f;
-			RunUntil(() => (top = Math.Max(top, Runner.transform.localPosition.y)) >= 0f && Runner.CurrentBlock > hazard, 3f, "the runner past the " + hazard.name);
+			RunUntil(() =>
+			{
+				top = Math.Max(top, Runner.transform.localPosition.y);
+				return Runner.CurrentBlock > hazard;
+			}, 3f, "the runner past the " + hazard.name);
 			Assert.False(Runner.IsDied);
 			Assert.True(hazard is Barrier || top > 1f);
 			passed.Add(hazard.GetType());
@@ -169,12 +171,10 @@ public class LevelTests : IDisposable
 		Storage.SaveGold(1000);
 		StartRun(3);
 		Pilot(() => Runner.Gold > 0, 40f, "gold", null, true);
-		Host.Execute("tilt 0");
 		Assert.Contains("text \"" + Runner.Gold + "\"", TestGame.Look());
 
-		Pilot(() => Runner.IsDied, 40f, "a pit fall", typeof(Pit));
-		Assert.IsType<Pit>(Runner.CurrentBlock);
-		Host.Run(1.5f);
+		// The first run ends at whichever of a pit or a barrier comes first, the second at the other kind.
+		Type end = DieAtTheNext(typeof(Pit), typeof(Barrier));
 		float first = Runner.RunningDistance;
 		int gold = Runner.Gold;
 		string look = TestGame.Look();
@@ -190,9 +190,7 @@ public class LevelTests : IDisposable
 		Assert.DoesNotContain("Game Over", TestGame.Look());
 		Assert.True(Runner.RunningDistance < 1f);
 		PassIntro();
-		Pilot(() => Runner.IsDied, 40f, "a barrier hit", typeof(Barrier));
-		Assert.IsType<Barrier>(Runner.CurrentBlock);
-		Host.Run(1.5f);
+		DieAtTheNext(end == typeof(Pit) ? typeof(Barrier) : typeof(Pit));
 		Assert.Contains("text \"Game Over\"", TestGame.Look());
 		Assert.Equal(Mathf.CeilToInt(Math.Max(first, Runner.RunningDistance)), Storage.MaxDistance);
 		Assert.Equal(1000 + gold + Runner.Gold, Storage.GetGold());
@@ -202,6 +200,17 @@ public class LevelTests : IDisposable
 		Assert.Equal("Menu", Host.SceneName);
 		Assert.Equal(Director.Scene.Menu, Director.CurrentScene);
 		TestGame.NoExceptions();
+	}
+
+	/// <summary>Pilots to the next pit or barrier of the given kinds, runs into it and waits for the game-over dialog.</summary>
+	static Type DieAtTheNext(params Type[] kinds)
+	{
+		Pilot(() => NextHazard() != null && kinds.Contains(NextHazard().GetType()), 40f, "a " + kinds[kinds.Length - 1].Name + " ahead");
+		Type kind = NextHazard().GetType();
+		Pilot(() => Runner.IsDied, 20f, "a death at the " + kind.Name, kind);
+		Assert.IsType(kind, Runner.CurrentBlock);
+		Host.Run(1.5f);
+		return kind;
 	}
 
 	[Fact]
@@ -262,7 +271,7 @@ public class LevelTests : IDisposable
 	}
 
 	[Fact]
-	public void WithTheSoundOffNoSoundIsHeardButTheMusic()
+	public void WithTheSoundOffNoSoundIsPlayed()
 	{
 		Storage.Sound = false;
 		StringWriter output = StartRun(5);
