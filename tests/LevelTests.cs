@@ -34,13 +34,13 @@ public class LevelTests
 
 		PassIntro();
 		Assert.True(HUD.Enabled);
-		Assert.Contains("button PauseButton", TestGame.Look());
 		float distance = Runner.RunningDistance, speed = Runner.VelocityVector.z;
 		Assert.True(distance > 0f);
 		Assert.Equal(RoadBuilder.WorldTypes.IronIce, RoadBuilder.Blocks.Last.Value.World.Type);
 
 		Pilot(() => !RoadBuilder.Blocks.Contains(first[0]), 20f, "the cave to go");
 		Assert.False(first[0].gameObject.active);
+		Assert.Contains("button PauseButton", TestGame.Look());
 		Assert.True(Runner.RunningDistance > distance);
 		int length = RoadBuilder.Blocks.Count;
 		Pilot(() => Runner.RunningDistance >= 250f, 30f, "250 m");
@@ -217,6 +217,7 @@ public class LevelTests
 	public void PauseStopsTimeAndResumeBackAndNewGameGoOn()
 	{
 		StringWriter output = StartRun(4);
+		Host.Run(0.5f);
 		Assert.True(Host.Tap("PauseButton"));
 		Host.Run(0.5f);
 		AssertPaused();

@@ -9,7 +9,16 @@ internal static class ToolkitBridge
 {
 	static IEnumerable<UIObject> Shown()
 	{
-		return UIToolkit.live.ToArray().SelectMany(t => t.elements.ToArray()).Where(o => o.Visible);
+		return UIToolkit.live.ToArray().SelectMany(t => t.elements.ToArray()).Where(o => o.Visible && OnScreen(o));
+	}
+
+	/// <summary>Whether any part of the element (any character of a text) overlaps the screen.</summary>
+	static bool OnScreen(UIObject o)
+	{
+		UITextInstance text = o as UITextInstance;
+		UIObject[] parts = text != null ? text.textSprites.ToArray() : new[] { o };
+		return parts.Any(s => s.ScreenPosition.x + s.Width > 0f && s.ScreenPosition.x < Screen.width
+			&& s.ScreenPosition.y > -Screen.height && s.ScreenPosition.y - s.Height < 0f);
 	}
 
 	/// <summary>
