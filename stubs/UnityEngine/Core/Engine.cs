@@ -235,7 +235,7 @@ namespace UnityEngine
 		{
 			GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
 			if (source == null)
-				return original.CopyRemapped(o => o);
+				return original.Clone();
 			var map = new Dictionary<Object, Object>();
 			var pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject copy = CloneTree(source.transform, null, map, pairs);

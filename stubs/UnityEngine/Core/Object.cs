@@ -28,12 +28,6 @@ namespace UnityEngine
 			Engine.Destroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (obj != null)
-				Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
@@ -61,12 +55,7 @@ namespace UnityEngine
 			return Engine.ActiveComponents<Component>().Where(c => type.IsInstanceOfType(c)).Cast<Object>().ToArray();
 		}
 
-		public static Object FindObjectOfType(Type type)
-		{
-			return FindObjectsOfType(type).FirstOrDefault();
-		}
-
-		internal virtual Object CopyRemapped(Func<Object, Object> remap)
+		internal virtual Object Clone()
 		{
 			Object copy = (Object)MemberwiseClone();
 			copy.destroyed = false;

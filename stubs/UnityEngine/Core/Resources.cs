@@ -103,7 +103,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static string GetString(string key, string defaultValue) { return Get(key) ?? defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static bool HasKey(string key) { return Get(key) != null; }
 
 		public static void DeleteAll()
 		{

@@ -50,7 +50,6 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		internal static bool holdKeys;
 		public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
 
 		public static bool GetKey(KeyCode key)
@@ -60,8 +59,7 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			if (!holdKeys)
-				keys.Clear();
+			keys.Clear();
 		}
 	}
 

@@ -112,11 +112,6 @@ namespace UnityEngine
 			return rotation * d;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 d)
-		{
-			return Quaternion.Inverse(rotation) * d;
-		}
-
 		public void Translate(float x, float y, float z, Space relativeTo)
 		{
 			Translate(new Vector3(x, y, z), relativeTo);
@@ -125,11 +120,6 @@ namespace UnityEngine
 		public void Translate(Vector3 v, Space relativeTo = Space.Self)
 		{
 			position = position + (relativeTo == Space.Self ? TransformDirection(v) : v);
-		}
-
-		public void Rotate(Vector3 euler)
-		{
-			localRotation = localRotation * Quaternion.Euler(euler);
 		}
 
 		public void LookAt(Vector3 worldPosition)
