@@ -388,6 +388,7 @@ public class Game : MonoBehaviour
             _player.ResurrectionEstimate = 3;
             
             HoundController.Instance.Manage(HoundState.Disabled);
+            HoundController.Instance.PreInit();
 
             //Flying is needs if player fell to the pit;
             if (_player.CurrentBlock is Pit || (_player.CurrentBlock is BridgeMiddle && (((BridgeMiddle)_player.CurrentBlock).Side == Bridge.BridgeSide.Left || ((BridgeMiddle)_player.CurrentBlock).Side == Bridge.BridgeSide.Right)))

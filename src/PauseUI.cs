@@ -64,10 +64,11 @@ public class PauseUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hides the buttons at once, animated or not.
+	/// Hides the buttons at once, animated or not, and drops an onShown still waiting.
 	/// </summary>
 	public static void Hide(bool animated, float time)
 	{
+		_instance.StopAllCoroutines();
 		foreach (var button in _instance._buttons)
 			button.hidden = true;
 	}

@@ -244,7 +244,7 @@ public class LevelPowerTests
 	#region Job 11: resurrection
 
 	[Fact]
-	public void AnArmedResurrectionRevivesTheRunnerPastThePitAfterTheCountdown()
+	public void AnArmedResurrectionRevivesTheRunnerPastTheBridgeAfterTheCountdownAndTheHoundsFollowAgain()
 	{
 		Store.Gold = 500;
 		Assert.Equal(Store.BuyResult.Success, Store.Buy(BonusInfo.Resurrection));
@@ -256,9 +256,12 @@ public class LevelPowerTests
 		Assert.Equal(0, BonusInfo.Resurrection.Count);
 		Assert.Contains("image ResurrectionButtonGray", TestGame.Look());
 
-		Pilot(() => Runner.IsDied, 40f, "a fall into a pit", typeof(Pit));
+		// A fall off a slim bridge (allowed from the start): the flight skips its side pieces, so he lands several
+		// blocks past the hounds.
+		RoadBuilder.AllowSlim = true;
+		Pilot(() => Runner.IsDied, 60f, "a fall off a slim bridge", typeof(Bridge));
 		BlockBase pit = Runner.CurrentBlock;
-		Assert.IsType<Pit>(pit);
+		Assert.IsType<BridgeMiddle>(pit);
 		var countdown = new List<string>();
 		int frames = 0;
 		RunUntil(() =>
@@ -275,6 +278,9 @@ public class LevelPowerTests
 		float distance = Runner.RunningDistance;
 		Host.Run(0.5f);
 		Assert.True(Runner.RunningDistance > distance, "the revived runner does not run");
+		// On past the block the pack stood on when he died: the hounds are not disposed with it.
+		Pilot(() => Runner.RunningDistance > distance + 80f, 20f, "a run on past the pack's block");
+		Assert.NotNull(HoundController.Instance);
 		Assert.False(Runner.IsRessurectionOn);
 		Assert.Equal(0, BonusInfo.Resurrection.Count);
 		Assert.Equal(0, PlayerPrefs.GetInt("Resurrection"));
@@ -293,6 +299,9 @@ public class LevelPowerTests
 		AudioListener.pause = false;
 		TestGame.Start("Level", 0.05f);
 		RunUntil(() => Tutorial.Instance != null && !Runner.IsDied, 2f, "the tutorial run");
+		// The cave intro of a first run takes no swipe either.
+		Host.Swipe("up");
+		Assert.NotEqual(PlayerActionType.Jump, Runner.ActionType);
 		var hints = new List<string>();
 		var hazardAtHint = new List<string>();
 		int calls = 0;

@@ -108,17 +108,17 @@ public static class LevelTestKit
 			if (next != null && (dieOn == null || !dieOn.IsInstanceOfType(next)) && Runner.ActionType == PlayerActionType.Run && Ahead(next, Hazard(next)) <= Lead(next))
 				Host.Swipe(next is Barrier ? "down" : "up");
 			else
-				Host.Execute("tilt " + Mathf.Clamp(Input.acceleration.x + 0.005f * (Lane(toGold) - Runner.transform.localPosition.x), -1f, 1f).ToString(CultureInfo.InvariantCulture));
+				Host.Execute("tilt " + Mathf.Clamp(Input.acceleration.x + 0.005f * (Lane(toGold, dieOn) - Runner.transform.localPosition.x), -1f, 1f).ToString(CultureInfo.InvariantCulture));
 		}
 	}
 
-	/// <summary>The sideways place to keep: the deck of a slim (Left or Right) bridge within the next blocks; else, with
+	/// <summary>The sideways place to keep: the deck of a slim (Left or Right) bridge within the next blocks, unless dying on bridges; else, with
 	/// toGold, the nearest gold within 15 m ahead on a road; else the middle.</summary>
-	static float Lane(bool toGold)
+	static float Lane(bool toGold, Type dieOn)
 	{
 		var near = new[] { Runner.CurrentBlock, Runner.CurrentBlock.NextSkip(0), Runner.CurrentBlock.NextSkip(1) };
 		Bridge slim = near.OfType<Bridge>().FirstOrDefault(b => b.Side == Bridge.BridgeSide.Left || b.Side == Bridge.BridgeSide.Right);
-		if (slim != null)
+		if (slim != null && dieOn != typeof(Bridge))
 			return slim.BandPosition(slim.Side == Bridge.BridgeSide.Left ? slim.BandRange.Min : slim.BandRange.Max);
 		var gold = near.OfType<Road>().SelectMany(b => b.Bonuses.OfType<Gold>().Select(g => new { g, d = Ahead(b, g.GetComponent<BoxCollider>()) }))
 			.Where(o => toGold && o.d > 0f && o.d < 15f).OrderBy(o => o.d).FirstOrDefault();

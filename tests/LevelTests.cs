@@ -234,9 +234,9 @@ public class LevelTests
 		Host.Swipe("up");
 		Assert.Contains("[sound] Jump", output.ToString().Substring(heard));
 
+		// New Game tapped before the pause panel's 0.4 s are up.
 		Assert.True(Host.Tap("PauseButton"));
-		Host.Run(0.5f);
-		AssertPaused();
+		Host.Run(0.1f);
 		Assert.True(Host.Tap("New Game"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(AudioListener.pause);

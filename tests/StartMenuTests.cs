@@ -38,13 +38,15 @@ public static class ProgramRun
 public class StartMenuTests
 {
 	[Fact]
-	public void StartUpUpdatesTheVersionStartsTheAnalyticsSessionAndShowsTheMenu()
+	public void StartUpUpdatesTheVersionStartsTheAnalyticsSessionShowsTheMenuAndAttachesTheAdListener()
 	{
 		string prefs = ProgramRun.NewPrefs("Version\t0.9\n");
-		string output = ProgramRun.Run(prefs, "look");
+		// Leaving the store starts the ads session, whose events the Loading scene's MmediaAdListener logs.
+		string output = ProgramRun.Run(prefs, "look;tap S T O R E;wait 1;back;wait 1");
 
 		Assert.Contains("[analytics] session started", output);
 		Assert.Contains("scene Menu", output);
+		Assert.Contains("MmediaAdListener - OnReceiveAdInterstitial() Fired.", output);
 		Assert.Contains("Version\t1.0.0", File.ReadAllText(prefs));
 		File.Delete(prefs);
 	}

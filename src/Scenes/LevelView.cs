@@ -91,7 +91,8 @@ public static class LevelView
 		var player = runner.AddComponent<Player>();
 		player.SpeedDecrement = 4;
 		player.ResurrectionEstimate = 3;
-		runner.AddComponent<PlayerController>();
+		// Off as the scene starts: Game turns input on when the camera turns third person after the intro.
+		runner.AddComponent<PlayerController>().enabled = false;
 		runner.AddComponent<PlayerCollider>();
 		// On the runner itself: the fall moves him down into the pit, as the resurrection flight moves him up.
 		runner.AddComponent<FallScript>();

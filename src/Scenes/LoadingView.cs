@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The "Loading" scene: a camera and the Loading object, whose Start checks the version, starts the analytics session and
-/// loads the menu (or, after LoadingScene.Load, the scene asked for).
+/// loads the menu (or, after LoadingScene.Load, the scene asked for); and the MmediaAdListener, which stays for the session.
 /// </summary>
 public static class LoadingView
 {
@@ -10,5 +10,6 @@ public static class LoadingView
 	{
 		SceneKit.AddCamera();
 		SceneKit.Add<Loading>("Loading");
+		SceneKit.Add<MmediaAdListener>("MmediaAdListener");
 	}
 }
