@@ -260,8 +260,8 @@ public class LevelPowerTests
 		// blocks past the hounds.
 		RoadBuilder.AllowSlim = true;
 		Pilot(() => Runner.IsDied, 60f, "a fall off a slim bridge", typeof(Bridge));
-		BlockBase pit = Runner.CurrentBlock;
-		Assert.IsType<BridgeMiddle>(pit);
+		BlockBase bridge = Runner.CurrentBlock;
+		Assert.IsType<BridgeMiddle>(bridge);
 		var countdown = new List<string>();
 		int frames = 0;
 		RunUntil(() =>
@@ -274,7 +274,7 @@ public class LevelPowerTests
 			return !Runner.IsDied;
 		}, 8f, "the runner to be revived");
 		Assert.Equal(new[] { "3", "2", "1", "0" }, countdown.Select(l => l.Split('"')[1].Substring("RESPAWN IN ".Length)));
-		Assert.True(Runner.CurrentBlock > pit && !(Runner.CurrentBlock is Pit), "revived on " + Runner.CurrentBlock.name);
+		Assert.True(Runner.CurrentBlock > bridge && !(Runner.CurrentBlock is Pit), "revived on " + Runner.CurrentBlock.name);
 		float distance = Runner.RunningDistance;
 		Host.Run(0.5f);
 		Assert.True(Runner.RunningDistance > distance, "the revived runner does not run");
