@@ -12,6 +12,7 @@ public abstract class AbstractAdsProvider
 	public event Action BannerAdHide;
 	public event Action FailedToLoadBanner;
 	public event Action ReceivedInterstitialAd;
+	public event Action RewardedAdCompleted;
 
 	protected string BannerId { get; set; }
 
@@ -114,5 +115,11 @@ public abstract class AbstractAdsProvider
 	{
 		if (ReceivedInterstitialAd != null)
 			ReceivedInterstitialAd();
+	}
+
+	protected void OnRewardedAdCompleted()
+	{
+		if (RewardedAdCompleted != null)
+			RewardedAdCompleted();
 	}
 }

@@ -17,6 +17,8 @@ public static class AdsManager {
     public static event Action<AdPivot, Vector2> BannerAdDisplayed;
     public static event Action BannerAdHide;
     public static event Action FailedToLoadBanner;
+    // Raised when a rewarded ad was watched to its end, so the reward can be granted.
+    public static event Action RewardedAdCompleted;
 
     private static readonly Dictionary<AdsTypes, List<AdConfig>> AdConfigs = new Dictionary<AdsTypes, List<AdConfig>>();
     private static readonly Dictionary<AdProvider, AbstractAdsProvider> AdsProviders = new Dictionary<AdProvider, AbstractAdsProvider>();
@@ -72,14 +74,15 @@ public static class AdsManager {
     private static bool _isConfigurationDownloading;
 
     private static IEnumerator StartSessionCoroutine() {
-        // Guards against overlapping downloads. The flag is cleared only on failure paths, so
-        // after one successful parse no further download starts.
+        // Guards against overlapping downloads. The flag is cleared once the download has ended, so
+        // a session started again after EndSession downloads the configuration anew.
         if (_isConfigurationDownloading) {
             yield break;
         }
 
         _isConfigurationDownloading = true;
         yield return Immortal.Instance.StartCoroutine(DownloadAdsConfiguration());
+        _isConfigurationDownloading = false;
 
         if (!IsConfigAvailable) {
             yield break;
@@ -309,13 +312,13 @@ public static class AdsManager {
 
     //make banner 2x if much dpi
     private static float GetBannerScale() {
-        // Snaps the display scale to half steps. The result is the rounded scale plus 0.5 for
-        // every whole quarter the raw scale lies away from it, with the sign kept. A scale already
-        // whole stays unchanged.
+        // Snaps the display scale to half steps. The result is the rounded scale plus 0.5 when the
+        // raw scale lies a whole quarter or more away from it, with the sign kept. A scale already
+        // whole stays unchanged, and 1.5 stays 1.5.
         float scale = DisplayMetricsUtil.GetScale();              
         int roundedScale = MathUtils.RoundToInt(scale);                                      
         float residue = (scale - roundedScale) / 0.25f;                                             
-        float tempScale = (int)residue * 1f;
+        float tempScale = Math.Sign((int)residue) * 1f;
         float finalScale = roundedScale + tempScale * 0.5f;
         return finalScale;
     }
@@ -361,7 +364,7 @@ public static class AdsManager {
             return;
         }
 
-        if (DisplayWeightedRandomFullscreenAd(AdsTypes.Full)) {
+        if (DisplayWeightedRandomFullscreenAd(AdsTypes.Full, location)) {
             return;
         }
 
@@ -385,10 +388,10 @@ public static class AdsManager {
     }
 
     /// <summary>
-    /// Picks a network for a type by weight. It returns null when the type has no weight, so
-    /// callers fall back to the ordered backup list.
+    /// Picks a network for a type by weight. It returns null when the type has no weight or the
+    /// picked network is not enabled at the location, so callers fall back to the ordered backup list.
     /// </summary>
-    private static AdProvider? GetActiveNetwork(AdsTypes type) {
+    private static AdProvider? GetActiveNetwork(AdsTypes type, LocationType? location) {
         if (AdTotalWeights[type] <= 0) {
             return null;
         }
@@ -400,14 +403,18 @@ public static class AdsManager {
 
         foreach (AdConfig adConfig in AdConfigs[type]) {
             if (randomWeight > adConfig.Start && randomWeight <= adConfig.End) {
+                // The same rule as the backup order: enabled at the location, or placed nowhere.
+                if (location != null && !adConfig.Locations.Any(l => l.LocationType == location && l.Enabled) && adConfig.Locations.Count != 0) {
+                    return null;
+                }
                 return adConfig.AdNetworkName;
             }
         }
         return null;
     }
 
-    private static bool DisplayWeightedRandomFullscreenAd(AdsTypes type = AdsTypes.Full) {
-        AdProvider? adnetwork = GetActiveNetwork(type);
+    private static bool DisplayWeightedRandomFullscreenAd(AdsTypes type = AdsTypes.Full, LocationType? location = null) {
+        AdProvider? adnetwork = GetActiveNetwork(type, location);
         if (adnetwork == null) {
             Debug.Log("GetActiveNetwork(AdsTypes.Full) returned null ");
             return false;
@@ -733,11 +740,12 @@ public static class AdsManager {
 
                 if (!tempAdconfigs.ContainsKey(adsType)) {
                     tempAdconfigs[adsType] = new List<AdConfig>();
+                    AdTotalWeights[adsType] = 0;
                 }
                 // Each config owns the weight slice (Start, End], and the running total then moves
                 // past End by one. For example, weights 50 and 50 give slices (0,50] and (51,101]
-                // with a total of 102. The totals are kept in AdTotalWeights, which this method
-                // only adds to.
+                // with a total of 102. The totals are kept in AdTotalWeights, counted afresh from
+                // the first service of each type.
                 tempAdconfigs[adsType].Add(new AdConfig(adNetworkName, weight, locations, AdTotalWeights[adsType], AdTotalWeights[adsType] + weight));
                 AdTotalWeights[adsType] += weight + 1;
 
@@ -752,6 +760,7 @@ public static class AdsManager {
                     AdsProviders[adNetworkName].BannerAdHide += OnBannerAdHide;
                     AdsProviders[adNetworkName].FailedToLoadBanner += OnFailedToLoadBanner;
                     AdsProviders[adNetworkName].ReceivedInterstitialAd += OnReceivedInterstitialAd;
+                    AdsProviders[adNetworkName].RewardedAdCompleted += OnRewardedAdCompleted;
                     Debug.Log("Added " + adNetworkName);
                 }
 
@@ -898,6 +907,12 @@ public static class AdsManager {
     private static void OnFailedToLoadBanner() {
         if (FailedToLoadBanner != null) {
             FailedToLoadBanner();
+        }
+    }
+
+    private static void OnRewardedAdCompleted() {
+        if (RewardedAdCompleted != null) {
+            RewardedAdCompleted();
         }
     }
 }

@@ -39,5 +39,6 @@ public static class Flurry
 		if (!_isInitialized)
 			return;
 		FlurryAgent.Instance.onEndSession();
+		_isInitialized = false;
 	}
 }

@@ -197,8 +197,12 @@ public class MmediaAdapter : AbstractAdsProvider
 		if (!BannerIsShowing) return;
 		_receivedAd = false;
 
-		_reloadBannerAdsCoroutine = ReloadBannerAdsCoroutine();
-		Immortal.Instance.StartCoroutine(_reloadBannerAdsCoroutine);
+		// A reload still waiting is kept, so the stored reference stays the one HideBannerAds stops.
+		if (!_isReloading)
+		{
+			_reloadBannerAdsCoroutine = ReloadBannerAdsCoroutine();
+			Immortal.Instance.StartCoroutine(_reloadBannerAdsCoroutine);
+		}
 		// Drops any reload handler left over from an earlier attempt, so that it is not attached
 		// twice when the next reload adds it again.
 		MmediaAdAgent.OnReceiveAd -= MmediaAdAgentOnReceiveAdAfterReload;
@@ -222,6 +226,8 @@ public class MmediaAdapter : AbstractAdsProvider
 
 	private void StartRefreshCoroutine()
 	{
+		if (_isRefreshing)
+			return;
 		_refreshBannerAdsCoroutine = RefreshBannerAdsCoroutine();
 		Immortal.Instance.StartCoroutine(_refreshBannerAdsCoroutine);
 	}

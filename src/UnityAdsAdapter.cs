@@ -39,7 +39,8 @@ public class UnityAdsAdapter : AbstractAdsProvider
 			}
 		);
 		// The displayed event is raised right after Show is called. Every ShowResult, including a
-		// skip or a failure, is reported only as a dismissal.
+		// skip or a failure, is reported as a dismissal; a rewarded video watched to its end is
+		// also reported as completed.
 		OnFullscreenAdDisplayed();
 	}
 
@@ -49,7 +50,7 @@ public class UnityAdsAdapter : AbstractAdsProvider
 			"rewardedVideo",
 			new ShowOptions
 			{
-				resultCallback = ResultCallback,
+				resultCallback = RewardedResultCallback,
 				gamerSid = FullscreenId
 			}
 		);
@@ -58,6 +59,13 @@ public class UnityAdsAdapter : AbstractAdsProvider
 
 	private void ResultCallback(ShowResult showResult)
 	{
+		OnFullscreenAdDismissed();
+	}
+
+	private void RewardedResultCallback(ShowResult showResult)
+	{
+		if (showResult == ShowResult.Finished)
+			OnRewardedAdCompleted();
 		OnFullscreenAdDismissed();
 	}
 	

@@ -13,8 +13,8 @@ using Xunit.Abstractions;
 [assembly: TestCollectionOrderer("AdsTestsFirst", "Tests")]
 
 /// <summary>
-/// Runs AdsTests before the other classes. AdsManager downloads and parses a configuration once per process (after a
-/// successful parse no download starts again), and a level or store test would start that session with the built-in one.
+/// Runs AdsTests before the other classes. AdsManager downloads and parses a configuration once a session (a session runs
+/// until EndSession), and a level or store test would start that session with the built-in one.
 /// </summary>
 public class AdsTestsFirst : ITestCollectionOrderer
 {
@@ -46,13 +46,14 @@ public class AdsFixture : IDisposable
 		+ "<weight>70</weight><init>FULL_ID</init></service>"
 		+ "<service><code>unityads-full</code><location><loc name=\"Pause\"/><loc name=\"MainMenu\" enabled=\"0\" ReloadOnFail=\"30\"/></location>"
 		+ "<weight>0</weight><init>GAME_ID</init></service>"
+		+ "<service><code>unityads-rewarded</code><weight>10</weight><init>GAME_ID</init></service>"
 		+ "</services>";
 
 	private readonly HttpListener _listener = new HttpListener();
 	private volatile string _page;
 
 	public readonly bool RefusedShown, RefusedAvailable, RefusedValid;
-	public readonly Dictionary<AdsTypes, int> WeightsBefore;
+	public readonly string ServerHost;
 
 	public AdsFixture()
 	{
@@ -64,7 +65,7 @@ public class AdsFixture : IDisposable
 		_listener.Start();
 		Task.Run(Serve);
 		string host = WWW.HostSetting;
-		WWW.HostSetting = "127.0.0.1:" + port;
+		WWW.HostSetting = ServerHost = "127.0.0.1:" + port;
 		try
 		{
 			TestGame.Start("Menu", 0.1f);
@@ -74,7 +75,6 @@ public class AdsFixture : IDisposable
 			Host.Run(0.1f);
 			RefusedAvailable = AdsManager.IsConfigAvailable;
 			RefusedValid = AdsManager.IsConfigValid;
-			WeightsBefore = new Dictionary<AdsTypes, int>(AdsManager.AdTotalWeights);
 			_page = Served;
 			AdsManager.ShowBannerAd();
 			Host.Run(0.1f);
@@ -133,13 +133,13 @@ public class AdsTests : IClassFixture<AdsFixture>
 	[Fact]
 	public void TheConfigurationGivesServicesWeightSlicesAndLocations()
 	{
-		int banner0 = _ads.WeightsBefore[AdsTypes.Banner], full0 = _ads.WeightsBefore[AdsTypes.Full];
-		Assert.Equal(banner0 + 101, AdsManager.AdTotalWeights[AdsTypes.Banner]);
-		Assert.Equal(full0 + 71 + 1, AdsManager.AdTotalWeights[AdsTypes.Full]);
+		// The refused configuration's banner service counted no weight into this parse's totals.
+		Assert.Equal(101, AdsManager.AdTotalWeights[AdsTypes.Banner]);
+		Assert.Equal(71 + 1, AdsManager.AdTotalWeights[AdsTypes.Full]);
 
 		AdConfig banner = AdsManager.GetConfigByLocation(LocationType.None);
 		Assert.Equal(AdProvider.Millenial, banner.AdNetworkName);
-		Assert.Equal(new[] { 100, banner0, banner0 + 100 }, new[] { banner.Weight, banner.Start, banner.End });
+		Assert.Equal(new[] { 100, 0, 100 }, new[] { banner.Weight, banner.Start, banner.End });
 		Assert.Equal(new[] { LocationType.None, LocationType.Pause, LocationType.Replay }, banner.Locations.Select(l => l.LocationType));
 		Location none = banner.Locations[0];
 		Assert.True(none.Enabled);
@@ -152,7 +152,7 @@ public class AdsTests : IClassFixture<AdsFixture>
 		Assert.Null(AdsManager.GetConfigByLocation(LocationType.Pause));
 
 		AdConfig full = AdsManager.GetConfigByLocation(LocationType.Pause, AdsTypes.Full);
-		Assert.Equal(new[] { 70, full0, full0 + 70 }, new[] { full.Weight, full.Start, full.End });
+		Assert.Equal(new[] { 70, 0, 70 }, new[] { full.Weight, full.Start, full.End });
 		Assert.Null(AdsManager.GetConfigByLocation(LocationType.Replay, AdsTypes.Full));
 		Assert.Equal(30, AdsManager.ReloadOnFailTimeout);
 
@@ -164,15 +164,20 @@ public class AdsTests : IClassFixture<AdsFixture>
 	[Fact]
 	public void AtPauseTheWeightedReadyNetworkShowsElseTheBackupOrderForThatLocation()
 	{
-		int displayed = 0, dismissed = 0;
-		Action onDisplayed = () => displayed++, onDismissed = () => dismissed++;
+		int displayed = 0, dismissed = 0, completed = 0;
+		Action onDisplayed = () => displayed++, onDismissed = () => dismissed++, onCompleted = () => completed++;
 		AdsManager.FullscreenAdDisplayed += onDisplayed;
 		AdsManager.FullscreenAdDismissed += onDismissed;
+		AdsManager.RewardedAdCompleted += onCompleted;
 		try
 		{
 			Host.Run(0.1f);
 			var output = new StringWriter();
 			Host.Output = output;
+
+			// At Replay the weighted draw may pick Millennial, ready but disabled there, and Unity Ads is not placed there.
+			AdsManager.ShowFullscreenAd(LocationType.Replay);
+			Assert.DoesNotContain("[ad] ", output.ToString());
 
 			// Millennial (weight 70 of 72) is ready; the one draw in no slice falls back to it too, first in the order.
 			AdsManager.ShowFullscreenAd(LocationType.Pause);
@@ -192,11 +197,17 @@ public class AdsTests : IClassFixture<AdsFixture>
 			Host.Run(2.5f);
 			Assert.Equal(2, dismissed);
 			Assert.False(AdsManager.IsDisplayingFullscreenAds);
+
+			// A rewarded video watched to its end is reported as completed, for the reward.
+			AdsManager.ShowRewardedAd();
+			Host.Run(2.5f);
+			Assert.Equal(new[] { 3, 1 }, new[] { dismissed, completed });
 		}
 		finally
 		{
 			AdsManager.FullscreenAdDisplayed -= onDisplayed;
 			AdsManager.FullscreenAdDismissed -= onDismissed;
+			AdsManager.RewardedAdCompleted -= onCompleted;
 		}
 		TestGame.NoExceptions();
 	}
@@ -232,12 +243,40 @@ public class AdsTests : IClassFixture<AdsFixture>
 			Assert.Equal(1, hidden);
 			AdsManager.HideAllBannerAds();
 			Assert.Equal(1, hidden);
+
+			// At 240 dpi (a display scale of 1.5) a banner is one and a half times its nominal size.
+			Screen.dpi = 240f;
+			size = AdsManager.GetBannerSizeInPx(AdBannerType.UniversalBanner320X50);
+			Assert.Equal(new[] { 480, 75 }, new[] { size.X, size.Z });
 		}
 		finally
 		{
+			Screen.dpi = 160f;
 			AdsManager.BannerAdDisplayed -= onShown;
 			AdsManager.BannerAdHide -= onHidden;
 		}
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
+	public void AnEndedSessionStartsAgainAtTheNextShowRequest()
+	{
+		AdsManager.EndSession();
+		Host.Run(0.1f);
+		string host = WWW.HostSetting;
+		WWW.HostSetting = _ads.ServerHost;
+		try
+		{
+			Assert.False(AdsManager.ShowBannerAd(LocationType.None));
+			Host.Run(0.1f);
+		}
+		finally
+		{
+			WWW.HostSetting = host;
+		}
+		Assert.True(AdsManager.ShowBannerAd(LocationType.None));
+		Host.Run(0.1f);
+		Assert.Equal(101, AdsManager.AdTotalWeights[AdsTypes.Banner]);
 		TestGame.NoExceptions();
 	}
 }
