@@ -18,14 +18,14 @@ public class Audio : MonoBehaviour
 
 	void Awake()
 	{
-		// The shared list is cleared before the duplicate check, so a duplicate Audio being
-		// created also empties the live singleton's list of sources.
-		SoundSources.Clear();
+		// The shared list is cleared after the duplicate check, so a duplicate Audio being
+		// created leaves the live singleton's list of sources alone.
 		if (Instance != null && Instance != this)
 		{
 			Destroy(gameObject);
 			return;
 		}
+		SoundSources.Clear();
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 	}
@@ -58,7 +58,7 @@ public class Audio : MonoBehaviour
 	{
 		// Looping clips are reused by name, so the same looping clip is never layered on itself.
 		// One-shot clips always get a new source, which is destroyed after clip.length seconds.
-		AudioSource source = SoundSources.Find(r => r.clip.name == clip.name);
+		AudioSource source = SoundSources.Find(r => r.clip.name == clip.name && r.loop);
 		if (source == null || !isLoop)
 		{
 			var go = new GameObject("One shot audio");
@@ -81,6 +81,8 @@ public class Audio : MonoBehaviour
 		}
 		else
 		{
+			// A loop muted by StopSounds is heard again when it is asked for.
+			source.volume = volume;
 			if (!source.isPlaying)
 			{
 				source.Play();

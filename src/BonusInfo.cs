@@ -91,12 +91,12 @@ public static class BonusInfo
 		}
 
 		/// <summary>
-		/// Only the in-memory level goes back to 0 here; the stored value stays until the next
-		/// LevelUp writes over it.
+		/// The level goes back to 0, in memory and in PlayerPrefs.
 		/// </summary>
 		public void Reset()
 		{
 			Level = 0;
+			PlayerPrefs.SetInt(Name,Level);
 		}
 	}
 
@@ -280,15 +280,15 @@ public static class BonusInfo
 				switch (Level)
 				{
 				case 0:
-					return "Current Level: 0\\nNext level: Enable the Magnet powerup";
+					return "Current Level: 0\nNext level: Enable the Magnet powerup";
 				case 1:
-					return "Current Level: 1\\nNext level: Make Magnet powerup last longer";
+					return "Current Level: 1\nNext level: Make Magnet powerup last longer";
 				case 2:
-					return "Current Level: 2\\nNext level: Make Magnet powerup last longer and increase gold multiplier to 2";
+					return "Current Level: 2\nNext level: Make Magnet powerup last longer and increase gold multiplier to 2";
 				case 3:
-					return "Current Level: 3. Gold Multiplier: 2\\nNext Level: Make Magnet powerup last longer";
+					return "Current Level: 3. Gold Multiplier: 2\nNext Level: Make Magnet powerup last longer";
 				case 4:
-					return "Current Level: 4. Gold Multiplier: 2;\\nNext Level: Make Magnet powerup last longer and increase gold multiplier to 3";
+					return "Current Level: 4. Gold Multiplier: 2;\nNext Level: Make Magnet powerup last longer and increase gold multiplier to 3";
 				default:
 					return "Gold Multiplier: 3\nMagnet fully upgraded!";
 				}
@@ -334,7 +334,7 @@ public static class BonusInfo
 				switch (Level)
 				{
 				case 0:
-					return "Current Level: 0\\nNext level: Enable the Invisibility powerup";
+					return "Current Level: 0\nNext level: Enable the Invisibility powerup";
 				case 1:
 				case 2:
 				case 3:

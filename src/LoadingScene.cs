@@ -11,6 +11,7 @@ public static class LoadingScene
         // scene name.
         SceneName = sceneName.ToString();
 		Debug.Log("Loading " + SceneName);
-		Application.LoadLevel(SceneName);
+		// The Loading scene frees memory, then loads SceneName.
+		Application.LoadLevel(Loading.SceneName);
 	}
 }

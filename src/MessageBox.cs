@@ -88,8 +88,8 @@ public class MessageBox : MonoBehaviour
     void OnOkClick(GameObject go)
     {
         Audio.Instance.PlaySoundAudioClip(AudioContainer.Instance.ButtonClick);
-        // Unsubscribing on click keeps the next Show from stacking a second handler. Hide does not
-        // unsubscribe, so a Show after Hide adds another handler.
+        // Unsubscribing on click keeps the next Show from stacking a second handler. Hide
+        // unsubscribes too.
         UIEventListener.Get(_okButton).onClick -= OnOkClick;
         Instance.SetActive(false);
         OnOk();
@@ -113,6 +113,9 @@ public class MessageBox : MonoBehaviour
 
     public static void Hide()
     {
+        UIEventListener.Get(Instance._yesButton).onClick -= Instance.OnClick;
+        UIEventListener.Get(Instance._noButton).onClick -= Instance.OnClick;
+        UIEventListener.Get(Instance._okButton).onClick -= Instance.OnOkClick;
         Instance.SetActive(false);
     }
 

@@ -244,7 +244,24 @@ public class LevelTests
 		Assert.IsType<Cave>(Runner.CurrentBlock);
 		PassIntro();
 		Assert.DoesNotContain("\"Resume\"", TestGame.Look());
+
+		// The steps loop that New Game muted is heard again, and stays one source after a visit to the menu.
+		AssertOneStepsLoopHeard();
+		Host.Run(0.5f);
+		Assert.True(Host.Tap("PauseButton"));
+		Host.Run(0.5f);
+		Assert.True(Host.Tap("Main Menu"));
+		Host.Run(1f);
+		StartRun(4);
+		AssertOneStepsLoopHeard();
 		TestGame.NoExceptions();
+	}
+
+	static void AssertOneStepsLoopHeard()
+	{
+		var steps = Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>(), s => s.clip.name == "Steps");
+		Assert.True(steps.isPlaying);
+		Assert.Equal(1f, steps.volume);
 	}
 
 	static void AssertPaused()

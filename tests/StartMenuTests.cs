@@ -46,7 +46,8 @@ public class StartMenuTests
 
 		Assert.Contains("[analytics] session started", output);
 		Assert.Contains("scene Menu", output);
-		Assert.Contains("MmediaAdListener - OnReceiveAdInterstitial() Fired.", output);
+		// One listener for the session, though each scene switch passes through the Loading scene.
+		Assert.Single(output.Split('\n'), l => l.StartsWith("MmediaAdListener - OnReceiveAdInterstitial() Fired."));
 		Assert.Contains("Version\t1.0.0", File.ReadAllText(prefs));
 		File.Delete(prefs);
 	}
@@ -57,13 +58,14 @@ public class StartMenuTests
 	[InlineData("O P T I O N S", Director.Scene.Options)]
 	public void EachMenuButtonLoadsItsScene(string button, Director.Scene scene)
 	{
-		TestGame.Start("Menu");
+		StringWriter output = TestGame.Start("Menu");
 		string look = TestGame.Look();
 		foreach (string caption in new[] { "P L A Y", "S T O R E", "O P T I O N S" })
 			Assert.Contains("\"" + caption + "\"", look);
 
 		Assert.True(Host.Tap(button));
 		Host.Run(0.2f);
+		Assert.Contains("[scene] Loading", output.ToString());
 		Assert.Equal(scene.ToString(), Host.SceneName);
 		Assert.Equal(scene, Director.CurrentScene);
 		TestGame.NoExceptions();

@@ -85,7 +85,13 @@ public class StoreOptionsTests
 		Assert.Equal(40, Store.Gold);
 		Assert.False(Store.Purchasing);
 
+		// Hidden and shown again, the dialog answers its button once.
+		MessageBox.Hide();
+		MessageBox.Show("Earn more gold in the game");
+		int oks = 0;
+		MessageBox.Instance.Ok += () => oks++;
 		Host.Tap("OkButton");
+		Assert.Equal(1, oks);
 		Assert.DoesNotContain("MessageBox", TestGame.Look());
 		TestGame.NoExceptions();
 	}

@@ -68,6 +68,10 @@ public class StoreRulesTests
 	{
 		Store.Gold = 5000;
 		Store.Buy(BonusInfo.Boost);
+		// The catalogue's own reset stores the levels it clears.
+		BonusInfo.ResetBonuses();
+		Assert.Equal(0, PlayerPrefs.GetInt("Boost"));
+		Store.Buy(BonusInfo.Boost);
 		BonusInfo.Resurrection.Count = 3;
 		Storage.Music = false;
 		Storage.Tutorial = false;

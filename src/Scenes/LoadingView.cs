@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The "Loading" scene: a camera and the Loading object, whose Start checks the version, starts the analytics session and
-/// loads the menu (or, after LoadingScene.Load, the scene asked for); and the MmediaAdListener, which stays for the session.
+/// loads the menu (or, after LoadingScene.Load, the scene asked for); and, at the first start, the MmediaAdListener, which
+/// stays for the session.
 /// </summary>
 public static class LoadingView
 {
@@ -10,6 +11,7 @@ public static class LoadingView
 	{
 		SceneKit.AddCamera();
 		SceneKit.Add<Loading>("Loading");
-		SceneKit.Add<MmediaAdListener>("MmediaAdListener");
+		if (GameObject.Find("MmediaAdListener") == null)
+			SceneKit.Add<MmediaAdListener>("MmediaAdListener");
 	}
 }
