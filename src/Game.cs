@@ -73,6 +73,7 @@ public class Game : MonoBehaviour
 
         RoadBuilder.LastGargoyleBuilt -= OnLastGargoyleBuilt;
         GameOverUI.Closed -= OnGameOverDialogClosed;
+        Director.SceneChanged -= LowRAMDeviceSceneChanged;
     }
 
     private void Start()
@@ -438,7 +439,7 @@ public class Game : MonoBehaviour
 
         // Gargoyles still in the air fly to a point behind and above the player.
         foreach (var g in flyingGargoyles)
-            g.FlyTo(_player.transform.TransformPoint(_player.transform.localPosition + new Vector3(0.0f, 1.0f, -10.0f)));
+            g.FlyTo(_player.transform.TransformPoint(new Vector3(0.0f, 1.0f, -10.0f)));
     }
 
     private IEnumerator WaitToResurrectionPit()

@@ -92,7 +92,7 @@ public class Gargoyle : MonoBehaviour
 		else
 			Band = 2;
 		// Each GetX call steps currentBlock to its Prev, so the seven path points lie on seven
-		// successive blocks. A null Prev gives x = 0.
+		// successive blocks. Without a Prev the block stays and x = 0.
 		BlockBase currentBlock = Block;
 		Vector3[] path = new Vector3[7];
 		Vector3 localpos = Block.transform.InverseTransformPoint(transform.position);
@@ -139,9 +139,11 @@ public class Gargoyle : MonoBehaviour
 	private float GetX(ref BlockBase block)
 	{
 		float x = 0;
-		block = block.Prev;
-		if (block != null)
+		if (block.Prev != null)
+		{
+			block = block.Prev;
 			x = block.BandPosition(Band);
+		}
 		return x;
 	}
 

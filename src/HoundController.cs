@@ -214,8 +214,9 @@ public class HoundController : MonoBehaviour
 
 	private void OnDisable()
 	{
-		// Clearing Instance lets HoundSpawner create a fresh pack next time.
-		Instance = null;
+		// Clearing Instance lets HoundSpawner create a fresh pack next time. A duplicate leaves it.
+		if (Instance == this)
+			Instance = null;
 		BlockBase.Enter -= OnBlockEnter;
 	}
 

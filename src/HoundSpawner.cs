@@ -20,7 +20,8 @@ public class HoundSpawner : MonoBehaviour
 
 	void OnDisable()
 	{
-		Instance = null;
+		if (Instance == this)
+			Instance = null;
 	}
 
 	public void SpawnHounds(float delay)

@@ -382,8 +382,10 @@ public class Player : MonoBehaviour
                                      CurrentBlock.Next is Barrier ||
                                      CurrentBlock.Next is Pit))
                 {
-                    // Unlike the Boost branch, CurrentBlock.Next is not null-checked here.
-                    CurrentBlock.Next.EnterBlockActions.Add(() => PowerUpOff());
+                    if (CurrentBlock.Next != null)
+                    {
+                        CurrentBlock.Next.EnterBlockActions.Add(() => PowerUpOff());
+                    }
                     return;
                 }
                 _model.SetModelMaterial(_model.Normal);

@@ -342,7 +342,7 @@ public class RoadBuilder : MonoBehaviour
         }
 
         // Loads the tutorial atlas ahead of its first use. The return value is ignored.
-        UnityEngine.Resources.LoadAssetAtPath("Assets/Images/UIAtlas/Resources/UITutorialAtlasSheet.png", typeof(Texture2D));
+        UnityEngine.Resources.Load("UITutorialAtlasSheet");
     }
 
     private void BuildImpl()

@@ -22,7 +22,7 @@ public class SunOrientation : MonoBehaviour
     {
         while (true)
         {
-            float yAngle = Mathf.SmoothDampAngle(transform.rotation.eulerAngles.y, Player.transform.rotation.eulerAngles.y, ref _vel, 0.3f);
+            float yAngle = Mathf.SmoothDampAngle(transform.rotation.eulerAngles.y, Player.transform.rotation.eulerAngles.y, ref _vel, 0.3f, Mathf.Infinity, 0.5f);
             transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, yAngle, transform.rotation.eulerAngles.z);
             yield return new WaitForSeconds(0.5f);
         }

@@ -203,6 +203,13 @@ public class LevelPowerTests
 		Assert.Equal(PlayerActionType.Stumble, Runner.ActionType);
 		Assert.Equal(HoundState.Near, HoundController.Instance.HoundState);
 		Assert.False(Runner.IsDied);
+
+		// A gargoyle with fewer than seven blocks behind its own flies too.
+		var common = ((RoadBuilder)UnityEngine.Object.FindObjectsOfType(typeof(RoadBuilder))[0]).Common;
+		var early = ((GameObject)UnityEngine.Object.Instantiate(common.FlyingEnemyPrefab)).GetComponent<Gargoyle>();
+		early.Block = RoadBuilder.Blocks.First.Next.Value;
+		early.Run();
+		Assert.True(early.IsFlyingNow);
 		TestGame.NoExceptions();
 	}
 
@@ -236,6 +243,15 @@ public class LevelPowerTests
 		Assert.True(Runner.IsDied, "the second stumble did not end the run");
 		Assert.Equal(HoundState.Stop, HoundController.Instance.HoundState);
 		RunUntil(() => TestGame.Look().Contains("text \"Game Over\"") && TestGame.Look().Contains("\"Replay\""), 3f, "the game-over dialog");
+
+		// A second spawner or pack, destroyed as a duplicate, leaves the live ones in place.
+		HoundSpawner spawner = HoundSpawner.Instance;
+		HoundController pack = HoundController.Instance;
+		new GameObject("Duplicate").AddComponent<HoundSpawner>();
+		UnityEngine.Object.Instantiate(pack.gameObject);
+		Host.Run(0.1f);
+		Assert.Same(spawner, HoundSpawner.Instance);
+		Assert.Same(pack, HoundController.Instance);
 		TestGame.NoExceptions();
 	}
 

@@ -29,11 +29,6 @@ namespace UnityEngine
 			return registered.TryGetValue(name, out o) ? o : null;
 		}
 
-		public static Object LoadAssetAtPath(string path, Type type)
-		{
-			return Load(Path.GetFileNameWithoutExtension(path));
-		}
-
 		public static void UnloadUnusedAssets()
 		{
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Mathf (UnityEngine): float math helpers, incl. SmoothDamp/SmoothDampAngle driven by Time.deltaTime.
+// Stand-in for the engine's Mathf (UnityEngine): float math helpers, incl. SmoothDamp (driven by Time.deltaTime unless given) and SmoothDampAngle.
 using System;
 
 namespace UnityEngine
@@ -118,16 +118,6 @@ namespace UnityEngine
 				currentVelocity = 0f;
 			}
 			return output;
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 		}
 
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
