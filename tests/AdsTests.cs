@@ -109,7 +109,7 @@ public class AdsFixture : IDisposable
 	}
 }
 
-/// <summary>Job 16's rules: the configuration's parse, the fullscreen choice at Pause, banner placement and hiding.</summary>
+/// <summary>The ads rules: the configuration's parse, the fullscreen choice at Pause, banner placement and hiding.</summary>
 public class AdsTests : IClassFixture<AdsFixture>
 {
 	private readonly AdsFixture _ads;

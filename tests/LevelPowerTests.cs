@@ -7,7 +7,7 @@ using Xunit;
 using static LevelTestKit;
 
 /// <summary>
-/// Jobs 7 (power-ups), 8 (sword mode), 9 (stumble and hounds), 11 (resurrection) and 13 (tutorial), played in the
+/// Power-ups, sword mode, stumble and hounds, resurrection and the tutorial, played in the
 /// "Level" scene with LevelTestKit's pilot. Power-ups, gold and obstacles are put on the track ahead the way RoadBuilder
 /// puts them (the scene's own prefabs, parented to a block, Init), so a test needs no luck and no long run to meet them;
 /// the sword mode is started with RoadBuilder.ChangeGameMode, as Game does at its mode marker.
@@ -20,7 +20,7 @@ public class LevelPowerTests
 		Store.Gold = 0;
 	}
 
-	#region Job 7: power-ups
+	#region Power-ups
 
 	[Fact]
 	public void AMagnetOfLevelThreeDoublesTheGoldAndPullsTheGoldWithinItsCollider()
@@ -153,7 +153,7 @@ public class LevelPowerTests
 
 	#endregion
 
-	#region Job 8: sword mode
+	#region Sword mode
 
 	[Fact]
 	public void InSliceModeAGargoylesRunDrawsTheSwordAndADragAcrossItSlicesIt()
@@ -215,7 +215,7 @@ public class LevelPowerTests
 
 	#endregion
 
-	#region Job 9: stumble and hounds
+	#region Stumble and hounds
 
 	[Fact]
 	public void AnObstacleHitBringsTheHoundsNearAndASecondStumbleIsACapture()
@@ -257,7 +257,7 @@ public class LevelPowerTests
 
 	#endregion
 
-	#region Job 11: resurrection
+	#region Resurrection
 
 	[Fact]
 	public void AnArmedResurrectionRevivesTheRunnerPastTheBridgeAfterTheCountdownAndTheHoundsFollowAgain()
@@ -305,7 +305,7 @@ public class LevelPowerTests
 
 	#endregion
 
-	#region Job 13: tutorial
+	#region Tutorial
 
 	[Fact]
 	public void AFirstRunShowsTheTutorialHintsInOrderThenTurnsTheTutorialOff()

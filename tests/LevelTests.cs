@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static LevelTestKit;
 
-/// <summary>The run (jobs 3, 4, 5, 6, 10, 12, 17): played through the "Level" scene with the host's input.</summary>
+/// <summary>The run (controls, track, gold, death, pause, audio): played through the "Level" scene with the host's input.</summary>
 public class LevelTests
 {
 	public LevelTests()

@@ -34,7 +34,7 @@ public static class ProgramRun
 	}
 }
 
-/// <summary>Jobs 1 and 2: the start-up and the main menu.</summary>
+/// <summary>The start-up and the main menu.</summary>
 public class StartMenuTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14, 15 and 18: the store and the options screens, reached from the menu, and what survives a restart.</summary>
+/// <summary>The store and the options screens, reached from the menu, and what survives a restart.</summary>
 public class StoreOptionsTests
 {
 	StringWriter output;
