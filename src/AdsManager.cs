@@ -318,9 +318,7 @@ public static class AdsManager {
         float scale = DisplayMetricsUtil.GetScale();              
         int roundedScale = MathUtils.RoundToInt(scale);                                      
         float residue = (scale - roundedScale) / 0.25f;                                             
-        float tempScale = Math.Sign((int)residue) * 1f;
-        float finalScale = roundedScale + tempScale * 0.5f;
-        return finalScale;
+        return roundedScale + Math.Sign((int)residue) * 0.5f;
     }
 
     public static int GetBannerWidthInPx(AdBannerType type = AdBannerType.None) {

@@ -10,10 +10,10 @@ public static class Program
 	public static void RegisterScenes()
 	{
 		Host.RegisterScene(Loading.SceneName, LoadingView.Build);
-		Host.RegisterScene("Menu", MenuView.Build);
-		Host.RegisterScene("Level", LevelView.Build);
-		Host.RegisterScene("Store", StoreView.Build);
-		Host.RegisterScene("Options", OptionsView.Build);
+		Host.RegisterScene(MainMenu.SceneName, MenuView.Build);
+		Host.RegisterScene(Game.SceneName, LevelView.Build);
+		Host.RegisterScene(Store.SceneName, StoreView.Build);
+		Host.RegisterScene(Options.SceneName, OptionsView.Build);
 		SceneKit.RegisterResources();
 	}
 

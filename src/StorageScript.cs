@@ -135,8 +135,7 @@ public static class Storage
 
     public static int GetGold()
     {
-        var a = PlayerPrefs.GetInt(Storage.Gold, 0);
-        return a;
+        return PlayerPrefs.GetInt(Storage.Gold, 0);
     }
 
     public static void SaveGold(int gold)
