@@ -100,7 +100,7 @@ public static class LevelView
 		AddModel(runner.transform);
 
 		var magnet = SceneKit.Add<MagnetCollider>("MagnetCollider", runner.transform);
-		Trigger(magnet.gameObject, new Vector3(0f, 1f, 5f), new Vector3(12f, 4f, 14f));
+		SceneKit.Trigger(magnet.gameObject, new Vector3(0f, 1f, 5f), new Vector3(12f, 4f, 14f));
 
 		var aura = SceneKit.Add<MagnetAura>("MagnetAura", runner.transform);
 		aura.gameObject.AddComponent<MeshRenderer>().material = new Material("MagnetAura");
@@ -127,7 +127,7 @@ public static class LevelView
 
 		// The sword's reach: starts ahead of the attack camera (rays from inside a box miss it), 24 deep, over all bands.
 		var weapon = SceneKit.Add<Weapon>("WeaponCollider", runner.transform);
-		Trigger(weapon.gameObject, new Vector3(0f, 2f, 13.5f), new Vector3(10f, 6f, 24f));
+		SceneKit.Trigger(weapon.gameObject, new Vector3(0f, 2f, 13.5f), new Vector3(10f, 6f, 24f));
 		return player;
 	}
 
@@ -140,10 +140,10 @@ public static class LevelView
 	{
 		animation.playAutomatically = false;
 
-		var run = Clip(animation, PlayerCollider.RunColliderAnimation, 1f, WrapMode.Loop);
+		var run = SceneKit.AddClip(animation, PlayerCollider.RunColliderAnimation, 1f, WrapMode.Loop);
 		BoxCurves(run, AnimationCurve.Linear(0f, RunHeight, 1f, RunHeight));
 
-		var jump = Clip(animation, PlayerCollider.JumpColliderAnimation, JumpTime, WrapMode.Once);
+		var jump = SceneKit.AddClip(animation, PlayerCollider.JumpColliderAnimation, JumpTime, WrapMode.Once);
 		BoxCurves(jump, AnimationCurve.Linear(0f, RunHeight, JumpTime, RunHeight));
 		jump.SetCurve("", typeof(Player), "JumpHeight", new AnimationCurve(
 			new Keyframe(0f, 0f),
@@ -152,14 +152,14 @@ public static class LevelView
 			new Keyframe(0.8f, 0.9f),
 			new Keyframe(JumpTime, 0f)));
 
-		var begin = Clip(animation, PlayerCollider.CrouchColliderBegin, CrouchBeginTime, WrapMode.Once);
+		var begin = SceneKit.AddClip(animation, PlayerCollider.CrouchColliderBegin, CrouchBeginTime, WrapMode.Once);
 		BoxCurves(begin, AnimationCurve.Linear(0f, RunHeight, CrouchBeginTime, CrouchHeight));
 
-		var loop = Clip(animation, PlayerCollider.CrouchColliderLoop, CrouchLoopTime, WrapMode.Loop);
+		var loop = SceneKit.AddClip(animation, PlayerCollider.CrouchColliderLoop, CrouchLoopTime, WrapMode.Loop);
 		BoxCurves(loop, AnimationCurve.Linear(0f, CrouchHeight, CrouchLoopTime, CrouchHeight));
 		loop.AddEvent(new AnimationEvent { time = CrouchLoopTime, functionName = "OnCrouchLoopCheck" });
 
-		var end = Clip(animation, PlayerCollider.CrouchColliderEnd, CrouchEndTime, WrapMode.Once);
+		var end = SceneKit.AddClip(animation, PlayerCollider.CrouchColliderEnd, CrouchEndTime, WrapMode.Once);
 		BoxCurves(end, AnimationCurve.Linear(0f, CrouchHeight, CrouchEndTime, RunHeight));
 	}
 
@@ -188,21 +188,21 @@ public static class LevelView
 		var model = SceneKit.Object("Model", runner);
 		var animation = model.AddComponent<Animation>();
 		animation.playAutomatically = false;
-		Clip(animation, PlayerModelController.Idle, 1f, WrapMode.Loop);
-		Clip(animation, PlayerModelController.Run, 0.7f, WrapMode.Loop);
-		Clip(animation, PlayerModelController.CrouchBegin, CrouchBeginTime, WrapMode.Once);
-		Clip(animation, PlayerModelController.CrouchLoop, CrouchLoopTime, WrapMode.Loop);
-		Clip(animation, PlayerModelController.CrouchEnd, CrouchEndTime, WrapMode.Once);
-		Clip(animation, PlayerModelController.Jump, JumpTime, WrapMode.Once);
-		Clip(animation, PlayerModelController.Stumble, 0.6f, WrapMode.Once);
-		Clip(animation, PlayerModelController.StumbleFall, 1f, WrapMode.ClampForever);
-		Clip(animation, PlayerModelController.TakeSword, 0.8f, WrapMode.Once);
-		Clip(animation, PlayerModelController.Fist, 0.3f, WrapMode.Once);
-		Clip(animation, PlayerModelController.PushInSword, 0.8f, WrapMode.Once);
-		Clip(animation, PlayerModelController.Attack, 0.4f, WrapMode.Once);
-		Clip(animation, PlayerModelController.Fall, 1f, WrapMode.ClampForever);
-		Clip(animation, PlayerModelController.FallTurnBack, 1f, WrapMode.ClampForever);
-		Clip(animation, PlayerModelController.FallBack, 1f, WrapMode.ClampForever);
+		SceneKit.AddClip(animation, PlayerModelController.Idle, 1f, WrapMode.Loop);
+		SceneKit.AddClip(animation, PlayerModelController.Run, 0.7f, WrapMode.Loop);
+		SceneKit.AddClip(animation, PlayerModelController.CrouchBegin, CrouchBeginTime, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.CrouchLoop, CrouchLoopTime, WrapMode.Loop);
+		SceneKit.AddClip(animation, PlayerModelController.CrouchEnd, CrouchEndTime, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.Jump, JumpTime, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.Stumble, 0.6f, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.StumbleFall, 1f, WrapMode.ClampForever);
+		SceneKit.AddClip(animation, PlayerModelController.TakeSword, 0.8f, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.Fist, 0.3f, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.PushInSword, 0.8f, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.Attack, 0.4f, WrapMode.Once);
+		SceneKit.AddClip(animation, PlayerModelController.Fall, 1f, WrapMode.ClampForever);
+		SceneKit.AddClip(animation, PlayerModelController.FallTurnBack, 1f, WrapMode.ClampForever);
+		SceneKit.AddClip(animation, PlayerModelController.FallBack, 1f, WrapMode.ClampForever);
 
 		var controller = model.AddComponent<PlayerModelController>();
 		controller.Normal = new Material("ManNormal");
@@ -256,7 +256,7 @@ public static class LevelView
 
 		var animation = pack.AddComponent<Animation>();
 		animation.playAutomatically = false;
-		var jump = Clip(animation, "HoundJump", 1f, WrapMode.Once);
+		var jump = SceneKit.AddClip(animation, "HoundJump", 1f, WrapMode.Once);
 		jump.SetCurve("", typeof(HoundController), "JumpHeight", new AnimationCurve(
 			new Keyframe(0f, 0f), new Keyframe(0.5f, 2f), new Keyframe(1f, 0f)));
 		jump.AddEvent(new AnimationEvent { time = 1f, functionName = "OnJumpAnimationEnd" });
@@ -267,13 +267,13 @@ public static class LevelView
 		var model = SceneKit.Object("Model", cerberus.transform);
 		var clips = model.AddComponent<Animation>();
 		clips.playAutomatically = false;
-		Clip(clips, HoundModelController.Attack, 1f, WrapMode.Once);
-		Clip(clips, HoundModelController.Idle, 1f, WrapMode.Loop);
-		Clip(clips, HoundModelController.Jump, 1f, WrapMode.Once);
-		Clip(clips, HoundModelController.JumpAttack, 0.8f, WrapMode.Once);
-		Clip(clips, HoundModelController.Run, 0.6f, WrapMode.Loop);
-		Clip(clips, HoundModelController.Scratch, 1f, WrapMode.Once);
-		Clip(clips, HoundModelController.Tear, 1f, WrapMode.Loop);
+		SceneKit.AddClip(clips, HoundModelController.Attack, 1f, WrapMode.Once);
+		SceneKit.AddClip(clips, HoundModelController.Idle, 1f, WrapMode.Loop);
+		SceneKit.AddClip(clips, HoundModelController.Jump, 1f, WrapMode.Once);
+		SceneKit.AddClip(clips, HoundModelController.JumpAttack, 0.8f, WrapMode.Once);
+		SceneKit.AddClip(clips, HoundModelController.Run, 0.6f, WrapMode.Loop);
+		SceneKit.AddClip(clips, HoundModelController.Scratch, 1f, WrapMode.Once);
+		SceneKit.AddClip(clips, HoundModelController.Tear, 1f, WrapMode.Loop);
 		model.AddComponent<CerberusModelController>();
 		var mesh = SceneKit.Object("cerberus", model.transform);
 		mesh.AddComponent<MeshRenderer>().material = new Material("Cerberus");
@@ -312,21 +312,6 @@ public static class LevelView
 	#endregion
 
 	#region Helpers
-
-	static AnimationClip Clip(Animation animation, string name, float length, WrapMode wrapMode)
-	{
-		var clip = new AnimationClip(name, length, wrapMode);
-		animation.AddClip(clip, name);
-		return clip;
-	}
-
-	static void Trigger(GameObject go, Vector3 center, Vector3 size)
-	{
-		var box = go.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.center = center;
-		box.size = size;
-	}
 
 	static Texture2D Texture(string name)
 	{

@@ -59,6 +59,15 @@ public static class SceneKit
 		return clip;
 	}
 
+	/// <summary>A trigger box on the object, with the centre and size given in its own space.</summary>
+	public static void Trigger(GameObject go, Vector3 center, Vector3 size)
+	{
+		var box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = center;
+		box.size = size;
+	}
+
 	/// <summary>An NGUI label showing the text.</summary>
 	public static UILabel Label(string name, Transform parent, string text)
 	{
